@@ -1,0 +1,7 @@
+public class MyVersion {
+    public const string VERSION = "1.00A56";
+
+    public MyVersion() {
+
+    }
+}
