@@ -207,8 +207,8 @@ public class AudioPlayer {
     }
 
     /// <summary>
-    /// The first 8 characters of fullname are the date folder, and characters 14 to 17 form the
-    /// time folder for modes 2 and 3. fullname must have at least 8 characters, and 18 when
+    /// The first 8 characters of fullname are the date folder, and characters 8 to 11 (hour and
+    /// minute) form the time folder for modes 2 and 3. fullname must have at least 8 characters, and 12 when
     /// filemode.txt exists, or Substring throws. GetWavFile catches that and returns empty.
     /// </summary>
     public string getRecordFilePath(String vocpath, string fullname,string telnum) {
@@ -224,7 +224,7 @@ public class AudioPlayer {
                 // that falls through to the default layout.
                 string mode = MyFileAccess.ReadTextFileContent(strPath).Replace("\r\n", "");
                 string date1 = fullname.Substring(0, 8);
-                string hourmin = fullname.Substring(14, 4);
+                string hourmin = fullname.Substring(8, 4);
 
                 switch (mode) {
                     case "1":

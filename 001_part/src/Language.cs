@@ -345,9 +345,9 @@ public class Language
                                 ((GridView)ct).Columns[j].HeaderText = txt;
                             }
                         }
-                        // When SysConfig.V_VERSION matches this literal, the third column header
+                        // When MyVersion.VERSION matches this literal, the third column header
                         // is set to a fixed English label; this needs at least three columns.
-                        if (SysConfig.V_VERSION.ToUpper().Equals("1.00A49S1"))
+                        if (MyVersion.VERSION.ToUpper().Equals("1.00A49S1"))
                         {
                             ((GridView)ct).HeaderRow.Cells[2].Text = "Line Number";
                             ((GridView)ct).Columns[2].HeaderText = "Line Number";

@@ -198,8 +198,9 @@ public class MSSQLServer
     /// </summary> 
     /// <param name="Cn">已经连接的数据库</param> 
     /// <param name="sql">执行语句</param> 
+    /// <param name="values">values of the parameters @p0, @p1, ... in sql</param> 
     /// <returns></returns> 
-    public static int ExecuteUpdate(SqlConnection Cn, string sql)
+    public static int ExecuteUpdate(SqlConnection Cn, string sql, params object[] values)
     {
         if (Cn != null && IsConnect(Cn))
         {
@@ -208,6 +209,10 @@ public class MSSQLServer
                 SqlCommand cmd = new SqlCommand();
                 cmd.Connection = Cn;
                 cmd.CommandText = sql;
+                for (int i = 0; i < values.Length; i++)
+                {
+                    cmd.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+                }
                 cmd.ExecuteNonQuery();
                 return 0;
             }

@@ -5,7 +5,7 @@ using System.IO;
 /// <summary>
 /// MyUtil 的摘要说明
 /// </summary>
-public class MyFileAccess
+public partial class MyFileAccess
 {
     /// <summary> 
     /// 在指定路径后追加文本字符 

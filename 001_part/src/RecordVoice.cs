@@ -185,7 +185,7 @@ public class RecordVoice
                     case "NTC":
                     case "VD8":
                         //新华互联2.x版本
-                        if (MyWebConfigInfo.Version.ToUpper().Equals("1.00A49S3"))
+                        if (MyVersion.VERSION.ToUpper().Equals("1.00A49S3"))
                         {
                             return g729_2_mp3(path, target);
                         }

@@ -10,7 +10,7 @@ using System.IO;
 /// <summary>
 /// MyFileAccess 的摘要说明
 /// </summary>
-public class MyFileAccess
+public partial class MyFileAccess
 {
 
 
@@ -72,22 +72,6 @@ public class MyFileAccess
             fileInfo.Delete();
         }
     }
-
-    /// <summary>
-    /// The path is used as a physical path and is never mapped; only files directly inside are
-    /// deleted, subfolders stay, and a missing folder does nothing.
-    /// </summary>
-    public static void MyDeleteDirectoryFiles(string sDirPath)
-    {
-        if (MyDirExist(sDirPath, false) == true)
-        {
-            foreach (string fileName in System.IO.Directory.GetFiles(sDirPath))
-            {
-                File.Delete(fileName);
-            }
-        }
-    }
-
 
     public static bool MyWriteToFile(string sCircle, string sPath, string sText)
     {

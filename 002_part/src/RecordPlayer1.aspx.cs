@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
-public class RecordPlayer : System.Web.UI.Page
+public class RecordPlayer1 : System.Web.UI.Page
 {
     protected HtmlHead Head1;
     protected Label lblPlayerTitle;
