@@ -1,0 +1,134 @@
+// The fixture: a copy of the site in a temporary folder, started with the README's start script
+// on a free port, with the two recorder files that the login check asks for; and a browser that
+// keeps cookies and posts forms back as a browser does.
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using AngleSharp.Html.Dom;
+using AngleSharp.Html.Parser;
+using Xunit;
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<Site> { }
+
+public class Site : IDisposable
+{
+    public readonly string Repo, Root, Url;
+    private readonly Process host;
+
+    public Site()
+    {
+        Repo = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(Repo, "start.sh"))) Repo = Path.GetDirectoryName(Repo);
+        Root = Path.Combine(Path.GetTempPath(), "recordsite" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(Path.Combine(Repo, "web")))
+            if (file.EndsWith(".aspx") || file.EndsWith(".asax") || file.EndsWith(".config"))
+                Copy(file, Path.Combine(Root, Path.GetFileName(file)));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        Url = "http://127.0.0.1:" + port + "/";
+        host = Process.Start(new ProcessStartInfo("bash", new[] { Path.Combine(Repo, "start.sh"), Root, port.ToString() }) { RedirectStandardOutput = true });
+        if (host.StandardOutput.ReadLine() == null) throw new Exception("the site did not start");
+        File.WriteAllText(SitePath("mdr", "mdr.cfg"), "recorder");
+        File.WriteAllText(SitePath("mdr", "rcdmark.mk"), "");
+        for (int i = 0; !Answers(); i++)
+        {
+            if (i > 120) throw new Exception("the site does not answer");
+            Thread.Sleep(1000);
+        }
+    }
+
+    private bool Answers()
+    {
+        try { return new Browser(this).Get("ErrPage.aspx").Status == HttpStatusCode.OK; }
+        catch (Exception) { return false; }
+    }
+
+    public static void Copy(string from, string to)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(to));
+        File.Copy(from, to, true);
+    }
+
+    public string SitePath(params string[] parts) => Path.Combine(new[] { Root }.Concat(parts).ToArray());
+
+    /// <summary>Runs SQL on one of the site's databases (SQLite files here) and returns its output.</summary>
+    public string Sql(string db, string sql)
+    {
+        var run = Process.Start(new ProcessStartInfo("sqlite3", new[] { SitePath(db), sql }) { RedirectStandardOutput = true });
+        string output = run.StandardOutput.ReadToEnd();
+        run.WaitForExit();
+        return output.Trim();
+    }
+
+    public void Dispose()
+    {
+        Process.Start("kill", "-TERM " + host.Id).WaitForExit();
+        if (!host.WaitForExit(15000)) host.Kill(true);
+        Directory.Delete(Root, true);
+    }
+}
+
+public class Browser
+{
+    private readonly Site site;
+    private readonly HttpClient client;
+    public HttpStatusCode Status;
+    public string Html = "", Address = "";
+    public IHtmlDocument Page;
+
+    public Browser(Site site)
+    {
+        this.site = site;
+        client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(site.Url) };
+    }
+
+    private Browser Read(HttpResponseMessage response)
+    {
+        Status = response.StatusCode;
+        Address = response.RequestMessage.RequestUri.ToString();
+        Html = response.Content.ReadAsStringAsync().Result;
+        Page = new HtmlParser().ParseDocument(Html);
+        return this;
+    }
+
+    public Browser Get(string path) => Read(client.GetAsync(path).Result);
+
+    public byte[] Bytes(string path) => client.GetByteArrayAsync(path).Result;
+
+    public string Text(string id) => Page.GetElementById(id)?.TextContent;
+
+    /// <summary>Posts the page's form back as a browser does, pressing a button or raising an
+    /// __EVENTTARGET, with some fields changed.</summary>
+    public Browser Post(string button = null, string target = null, params (string name, string value)[] changes)
+    {
+        var form = (IHtmlFormElement)Page.Forms[0];
+        var fields = new List<KeyValuePair<string, string>>();
+        foreach (var element in form.Elements)
+        {
+            string name = element.GetAttribute("name");
+            if (name == null || changes.Any(c => c.name == name)) continue;
+            if (element is IHtmlInputElement input)
+            {
+                if ((input.Type == "checkbox" || input.Type == "radio") && !input.IsChecked) continue;
+                if (input.Type == "submit" || input.Type == "image" || input.Type == "button") continue;
+                fields.Add(new(name, input.Value));
+            }
+            else if (element is IHtmlSelectElement select)
+                fields.Add(new(name, select.Value ?? select.Options.FirstOrDefault()?.Value ?? ""));
+            else if (element is IHtmlTextAreaElement area)
+                fields.Add(new(name, area.Value));
+        }
+        fields.RemoveAll(f => f.Key == "__EVENTTARGET");
+        if (target != null) fields.Add(new("__EVENTTARGET", target));
+        if (button != null) fields.Add(new(button, Page.GetElementsByName(button).FirstOrDefault()?.GetAttribute("value") ?? ""));
+        foreach (var c in changes) if (c.value != null) fields.Add(new(c.name, c.value));
+        string action = new Uri(new Uri(Address), form.GetAttribute("action")).ToString();
+        return Read(client.PostAsync(action, new FormUrlEncodedContent(fields)).Result);
+    }
+
+    public Browser Login(string user, string password) =>
+        Get("Login.aspx").Post("btnLogin", null, ("txtUserName", user), ("txtPassword", password));
+}
