@@ -54,11 +54,19 @@ public class UserUtil
     /// </summary>
     public static void ClearUserTmpFile()
     {
-        if (HttpContext.Current.Session["usertmpfilelist"] != null)
+        ClearUserTmpFile(HttpContext.Current.Session);
+    }
+
+    /// <summary>
+    /// Session_End has no current HttpContext, so it hands in the session that ends.
+    /// </summary>
+    public static void ClearUserTmpFile(System.Web.SessionState.HttpSessionState session)
+    {
+        if (session["usertmpfilelist"] != null)
         {
             try
             {
-                ArrayList al = (ArrayList)HttpContext.Current.Session["usertmpfilelist"];
+                ArrayList al = (ArrayList)session["usertmpfilelist"];
                 for (int i = 0; i < al.Count; i++)
                 {
                     // Each deletion has its own try block, so one failed file does not stop the
@@ -86,7 +94,7 @@ public class UserUtil
             {
                 // The list is dropped even after failures, so files that could not be deleted are
                 // no longer tracked.
-                HttpContext.Current.Session["usertmpfilelist"] = null;
+                session["usertmpfilelist"] = null;
             }
         }
     }

@@ -41,14 +41,14 @@ namespace ASP
                 return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
             }
         }
-        void Application_Start(object sender, EventArgs e)
+        protected void Application_Start(object sender, EventArgs e)
         {
             // 在应用程序启动时运行的代码
 
             MyFileAccess.MyDeleteDirectoryFiles(MyServer.GetPath("~/") + "tmpplay");
             // Both folders sit under the mapped site root, and the plain concatenation relies on
             // that root ending with a path separator; a missing folder is skipped, and a file that
-            // cannot be deleted throws an exception out of Application_Start.
+            // cannot be deleted is logged and left.
             MyFileAccess.MyDeleteDirectoryFiles(MyServer.GetPath("~/") + "tmpdownload");
 
         }
@@ -71,13 +71,16 @@ namespace ASP
 
         }
 
-        void Session_End(object sender, EventArgs e)
+        protected void Session_End(object sender, EventArgs e)
         {
             // 在会话结束时运行的代码。 
             // 注意: 只有在 Web.config 文件中的 sessionstate 模式设置为
             // InProc 时，才会引发 Session_End 事件。如果会话模式设置为 StateServer 
             // 或 SQLServer，则不引发该事件。
-            UserUtil.ClearUserTmpFile();
+            // It runs outside any request: a stand-in request lets the site map its paths, and
+            // the session that ends is handed in.
+            HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("", "", new System.IO.StringWriter()));
+            UserUtil.ClearUserTmpFile(this.Session);
         }
 
     }
