@@ -63,7 +63,7 @@ public partial class public_DataCollection : System.Web.UI.Page
 
             if (dv != null)
             {
-                result = " <?xml version='1.0' encoding='utf-8'?><recordlist count = \"" + dv.Count.ToString() + "\">";
+                result = "<?xml version='1.0' encoding='utf-8'?><recordlist count = \"" + dv.Count.ToString() + "\">";
                 String fragement = "";
                 for (int i = 0; i < dv.Count; i++)
                 {
