@@ -74,7 +74,7 @@ http {
   }
 }
 EOF
-fastcgi-mono-server4 --applications=/:"$site" --socket=unix:"$run/fcgi.sock" > "$run/mono.log" 2>&1 &
+fastcgi-mono-server4 --applications=/:"$site" --socket=unix --filename="$run/fcgi.sock" > "$run/mono.log" 2>&1 &
 mono_pid=$!
 nginx -c "$run/nginx.conf" -g 'daemon off;' &
 nginx_pid=$!

@@ -38,7 +38,7 @@ wav() {
   {
     printf 'RIFF'; le32 16036; printf 'WAVEfmt '; le32 16; le16 1; le16 1; le32 8000; le32 16000; le16 2; le16 16
     printf 'data'; le32 16000
-    for _ in $(seq 500); do printf '\x00\x10\x00\x10\x00\x10\x00\x10\x00\xf0\x00\xf0\x00\xf0\x00\xf0'; done
+    for _ in $(seq 1000); do printf '\x00\x10\x00\x10\x00\x10\x00\x10\x00\xf0\x00\xf0\x00\xf0\x00\xf0'; done
   } > "$1"
 }
 

@@ -2,6 +2,7 @@
 <!DOCTYPE html>
 <html>
 <head runat="server">
+    <meta charset="utf-8" />
     <title>Channel status</title>
     <style type="text/css">
         td, th { padding: 2px 8px; }
