@@ -24,6 +24,8 @@ public class Site : IDisposable
         foreach (string file in Directory.GetFiles(Path.Combine(Repo, "web")))
             if (file.EndsWith(".aspx") || file.EndsWith(".asax") || file.EndsWith(".config"))
                 Copy(file, Path.Combine(Root, Path.GetFileName(file)));
+        // sessions end after a minute here, so that the session end can be seen
+        File.WriteAllText(SitePath("Web.config"), File.ReadAllText(SitePath("Web.config")).Replace("timeout=\"20\"", "timeout=\"1\""));
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -83,6 +85,7 @@ public class Browser
     {
         this.site = site;
         client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(site.Url) };
+        client.DefaultRequestHeaders.Add("Accept-Language", "en-US,en;q=0.9");
     }
 
     private Browser Read(HttpResponseMessage response)
@@ -100,9 +103,16 @@ public class Browser
 
     public string Text(string id) => Page.GetElementById(id)?.TextContent;
 
-    /// <summary>Posts the page's form back as a browser does, pressing a button or raising an
-    /// __EVENTTARGET, with some fields changed.</summary>
-    public Browser Post(string button = null, string target = null, params (string name, string value)[] changes)
+    /// <summary>Presses a button of the page's form, with some fields changed.</summary>
+    public Browser Post(string button, params (string name, string value)[] changes) =>
+        Submit(changes.Append((button, Page.GetElementsByName(button).FirstOrDefault()?.GetAttribute("value") ?? "")));
+
+    /// <summary>Raises __doPostBack(target, argument), with some fields changed.</summary>
+    public Browser Event(string target, string argument, params (string name, string value)[] changes) =>
+        Submit(changes.Append(("__EVENTTARGET", target)).Append(("__EVENTARGUMENT", argument)));
+
+    /// <summary>Posts the page's form back as a browser does.</summary>
+    private Browser Submit(IEnumerable<(string name, string value)> changes)
     {
         var form = (IHtmlFormElement)Page.Forms[0];
         var fields = new List<KeyValuePair<string, string>>();
@@ -121,14 +131,14 @@ public class Browser
             else if (element is IHtmlTextAreaElement area)
                 fields.Add(new(name, area.Value));
         }
-        fields.RemoveAll(f => f.Key == "__EVENTTARGET");
-        if (target != null) fields.Add(new("__EVENTTARGET", target));
-        if (button != null) fields.Add(new(button, Page.GetElementsByName(button).FirstOrDefault()?.GetAttribute("value") ?? ""));
         foreach (var c in changes) if (c.value != null) fields.Add(new(c.name, c.value));
         string action = new Uri(new Uri(Address), form.GetAttribute("action")).ToString();
         return Read(client.PostAsync(action, new FormUrlEncodedContent(fields)).Result);
     }
 
+    /// <summary>The address that the page's script opens in a window.</summary>
+    public string Opened() => System.Text.RegularExpressions.Regex.Match(Html, @"window\.open\('([^']*)'").Groups[1].Value;
+
     public Browser Login(string user, string password) =>
-        Get("Login.aspx").Post("btnLogin", null, ("txtUserName", user), ("txtPassword", password));
+        Get("Login.aspx").Post("btnLogin", ("txtUserName", user), ("txtPassword", password));
 }
