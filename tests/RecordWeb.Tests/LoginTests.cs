@@ -96,7 +96,7 @@ public class LoginTests
     {
         var browser = new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", "on"));
         Assert.Equal("1", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
-        browser.Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"));
+        browser.Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", null));
         Assert.Equal("0", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
     }
 
@@ -112,11 +112,14 @@ public class LoginTests
         Assert.Equal(new[] { "11:00:00", "12:00:00", "13:00:00" }, Times(browser).OrderBy(t => t));
     }
 
-    public static List<string> Channels(Browser browser) =>
-        browser.Page.QuerySelectorAll("#grdRecord tr").Skip(1).Select(r => r.Children[1].TextContent.Trim()).Where(c => c.Length == 2).ToList();
+    /// <summary>The cells of the record grid's rows (header, pager and "no record" rows left out).</summary>
+    public static List<string[]> Rows(Browser browser) =>
+        browser.Page.QuerySelectorAll("#grdRecord tr").Skip(1).Where(r => r.Children.Length == 12)
+            .Select(r => r.Children.Select(c => c.TextContent.Trim()).ToArray()).ToList();
 
-    public static List<string> Times(Browser browser) =>
-        browser.Page.QuerySelectorAll("#grdRecord tr").Skip(1).Select(r => r.Children[4].TextContent.Trim()).Where(t => t.Length == 19).Select(t => t[11..]).ToList();
+    public static List<string> Channels(Browser browser) => Rows(browser).Select(r => r[1]).ToList();
+
+    public static List<string> Times(Browser browser) => Rows(browser).Select(r => r[4][11..]).ToList();
 
     [Fact]
     public void LogoutClearsTheFilesAndReturnsToTheLoginPage()

@@ -122,9 +122,9 @@ public class Browser
             if (name == null || changes.Any(c => c.name == name)) continue;
             if (element is IHtmlInputElement input)
             {
-                if ((input.Type == "checkbox" || input.Type == "radio") && !input.IsChecked) continue;
+                if ((input.Type == "checkbox" || input.Type == "radio") && !input.HasAttribute("checked")) continue;
                 if (input.Type == "submit" || input.Type == "image" || input.Type == "button") continue;
-                fields.Add(new(name, input.Value));
+                fields.Add(new(name, input.Type is "checkbox" or "radio" ? input.GetAttribute("value") ?? "on" : input.Value));
             }
             else if (element is IHtmlSelectElement select)
                 fields.Add(new(name, select.Value ?? select.Options.FirstOrDefault()?.Value ?? ""));
