@@ -80,7 +80,14 @@ namespace ASP
             // It runs outside any request: a stand-in request lets the site map its paths, and
             // the session that ends is handed in.
             HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("", "", new System.IO.StringWriter()));
-            UserUtil.ClearUserTmpFile(this.Session);
+            try
+            {
+                UserUtil.ClearUserTmpFile(this.Session);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
         }
 
     }
