@@ -82,13 +82,16 @@ public class LoginTests
     [Fact]
     public void TheSiteListRedirectsToTheChosenSite()
     {
-        site.Sql("WebParas.mdb", $"delete from ServerList where WebName = 'This one'; insert into ServerList values ('This one', '{site.Url}ErrPage.aspx?message=arrived', '')");
-        var browser = new Browser(site).Get("Login.aspx");
-        var names = browser.Page.GetElementById("ddlServerList").Children.Select(o => o.TextContent).ToList();
-        Assert.Equal("Local recorder", names[0]);
-        Assert.Contains("Branch office", names);
-        browser.Event("ddlServerList", "", ("ddlServerList", site.Url + "ErrPage.aspx?message=arrived"));
-        Assert.Equal("arrived", browser.Text("lblShowMessage"));
+        site.Sql("WebParas.mdb", $"insert into ServerList values ('This one', '{site.Url}ErrPage.aspx?message=arrived', '')");
+        try
+        {
+            var browser = new Browser(site).Get("Login.aspx");
+            var names = browser.Page.GetElementById("ddlServerList").Children.Select(o => o.TextContent);
+            Assert.Equal(new[] { "Local recorder", "Branch office", "This one" }, names);
+            browser.Event("ddlServerList", "", ("ddlServerList", site.Url + "ErrPage.aspx?message=arrived"));
+            Assert.Equal("arrived", browser.Text("lblShowMessage"));
+        }
+        finally { site.Sql("WebParas.mdb", "delete from ServerList where WebName = 'This one'"); }
     }
 
     [Fact]
