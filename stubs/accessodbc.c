@@ -114,9 +114,10 @@ static char *translate(const char *in)
     return out;
 }
 
-SQLRETURN SQL_API SQLExecDirect(SQLHSTMT stmt, SQLCHAR *text, SQLINTEGER len)
+/* SQLExecDirect or SQLPrepare of the SQLite driver, given the translated text */
+static SQLRETURN translated(const char *name, SQLHSTMT stmt, SQLCHAR *text, SQLINTEGER len)
 {
-    SQLRETURN (*f)(SQLHSTMT, SQLCHAR *, SQLINTEGER) = real("SQLExecDirect");
+    SQLRETURN (*f)(SQLHSTMT, SQLCHAR *, SQLINTEGER) = real(name);
     char *in = copy_text(text, len), *sql = translate(in);
     SQLRETURN ret = f(stmt, (SQLCHAR *) sql, SQL_NTS);
     free(in);
@@ -124,14 +125,14 @@ SQLRETURN SQL_API SQLExecDirect(SQLHSTMT stmt, SQLCHAR *text, SQLINTEGER len)
     return ret;
 }
 
+SQLRETURN SQL_API SQLExecDirect(SQLHSTMT stmt, SQLCHAR *text, SQLINTEGER len)
+{
+    return translated("SQLExecDirect", stmt, text, len);
+}
+
 SQLRETURN SQL_API SQLPrepare(SQLHSTMT stmt, SQLCHAR *text, SQLINTEGER len)
 {
-    SQLRETURN (*f)(SQLHSTMT, SQLCHAR *, SQLINTEGER) = real("SQLPrepare");
-    char *in = copy_text(text, len), *sql = translate(in);
-    SQLRETURN ret = f(stmt, (SQLCHAR *) sql, SQL_NTS);
-    free(in);
-    free(sql);
-    return ret;
+    return translated("SQLPrepare", stmt, text, len);
 }
 
 SQLRETURN SQL_API SQLDriverConnect(SQLHDBC dbc, SQLHWND wnd, SQLCHAR *in, SQLSMALLINT inlen,

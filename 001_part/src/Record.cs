@@ -18,14 +18,22 @@ public class Record
         return WebMisc.Instance().Misc.UseSQLServerDatabse;
     }
 
-    public static DataView GetRecordData(string sql)
+    private static System.Data.SqlClient.SqlConnection ConnectSQLServer()
     {
         WebMisc.MiscInfo misc = WebMisc.Instance().Misc;
-        if (misc.UseSQLServerDatabse)
-        {
-            return MSSQLServer.ExecuteQueryForDataView(MSSQLServer.ConnectDatabase(misc.SQLServerAddress, misc.SQLServerDatabaseName, misc.SQLServerUserName, misc.SQLServerPassword), sql);
-        }
-        return MsAccess.ExecuteQueryForDataView(MsAccess.ConnectDatabase(MyServer.GetPath(PATH_RECORD), ""), sql);
+        return MSSQLServer.ConnectDatabase(misc.SQLServerAddress, misc.SQLServerDatabaseName, misc.SQLServerUserName, misc.SQLServerPassword);
+    }
+
+    private static System.Data.Odbc.OdbcConnection ConnectAccess()
+    {
+        return MsAccess.ConnectDatabase(MyServer.GetPath(PATH_RECORD), "");
+    }
+
+    public static DataView GetRecordData(string sql)
+    {
+        if (UseSQLServer())
+            return MSSQLServer.ExecuteQueryForDataView(ConnectSQLServer(), sql);
+        return MsAccess.ExecuteQueryForDataView(ConnectAccess(), sql);
     }
 
     public static string GetRefreshSQL()
@@ -146,11 +154,8 @@ public class Record
     {
         string sql = "update record set [remark] = {0}, [keep] = {1} where [fullname] = {2}";
         object[] values = new object[] { info.Remark, info.Import ? "Y" : "N", info.FileName };
-        WebMisc.MiscInfo misc = WebMisc.Instance().Misc;
-        if (misc.UseSQLServerDatabse)
-        {
-            return MSSQLServer.ExecuteUpdate(MSSQLServer.ConnectDatabase(misc.SQLServerAddress, misc.SQLServerDatabaseName, misc.SQLServerUserName, misc.SQLServerPassword), string.Format(sql, "@p0", "@p1", "@p2"), values);
-        }
-        return MsAccess.ExecuteUpdate(MsAccess.ConnectDatabase(MyServer.GetPath(PATH_RECORD), ""), string.Format(sql, "?", "?", "?"), values);
+        if (UseSQLServer())
+            return MSSQLServer.ExecuteUpdate(ConnectSQLServer(), string.Format(sql, "@p0", "@p1", "@p2"), values);
+        return MsAccess.ExecuteUpdate(ConnectAccess(), string.Format(sql, "?", "?", "?"), values);
     }
 }
