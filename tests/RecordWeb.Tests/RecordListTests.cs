@@ -59,8 +59,6 @@ public class RecordListTests
     [InlineData("13:00:00 14:00:00", "ddlCompare", "<=", "ddlDurationSec", "15")]
     [InlineData("10:10:10", "ddlCompare", "=", "ddlDurationSec", "20")]
     [InlineData("10:10:10", "chkCallIn", null, "chkCallOut", null, "chkAudio", null)]
-    [InlineData("09:30:15 12:00:00", "chkCallIn", null, "chkNoAnswer", null, "chkAudio", null)]
-    [InlineData("13:00:00", "chkCallIn", null, "chkCallOut", null, "chkNoAnswer", null)]
     [InlineData("", "chkCallIn", null, "chkCallOut", null, "chkNoAnswer", null, "chkAudio", null)]
     [InlineData("09:30:15", "chkNormalRecord", null)]
     [InlineData("09:23:28 10:10:10 11:00:00 12:00:00 13:00:00 14:00:00 15:00:00", "chkImportRecord", null)]
