@@ -8,7 +8,8 @@ root=$(cd "$(dirname "$0")" && pwd)
 site=$(cd "${1:-$root/web}" && pwd)
 port=${2:-8080}
 build=$root/build
-odbc=/usr/lib/x86_64-linux-gnu/odbc/libsqlite3odbc.so
+# the SQLite ODBC driver, wherever this machine's package put it
+odbc=$(dpkg -L libsqliteodbc | grep '/libsqlite3odbc\.so$' | head -n 1)
 mkdir -p "$build"
 
 # the site's DLL
@@ -21,7 +22,7 @@ fi
 
 # native stand-ins: the Access driver on SQLite ODBC, and the codec libraries
 if [ ! -f "$build/libaccessodbc.so" ] || [ "$root/stubs/accessodbc.c" -nt "$build/libaccessodbc.so" ]; then
-  gcc -shared -fPIC -O2 -o "$build/libaccessodbc.so" "$root/stubs/accessodbc.c" \
+  gcc -shared -fPIC -O2 -DSQLITE_ODBC="\"$odbc\"" -o "$build/libaccessodbc.so" "$root/stubs/accessodbc.c" \
     -Wl,--no-as-needed "$odbc" -Wl,-rpath,"$(dirname "$odbc")" -ldl
 fi
 if [ ! -f "$build/libcodec.so" ] || [ "$root/stubs/codec.c" -nt "$build/libcodec.so" ]; then

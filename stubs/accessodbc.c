@@ -16,8 +16,9 @@
 #include <sql.h>
 #include <sqlext.h>
 
+/* the SQLite ODBC driver's path: start.sh gives the installed one */
 #ifndef SQLITE_ODBC
-#define SQLITE_ODBC "/usr/lib/x86_64-linux-gnu/odbc/libsqlite3odbc.so"
+#error "compile with -DSQLITE_ODBC='\"path of libsqlite3odbc.so\"'"
 #endif
 
 static void *real(const char *name)
