@@ -312,13 +312,15 @@ public class AudioPlayer {
     }
 
     /// <summary>
-    /// Maps drive Z: to a network share only when Z: is absent, then creates the folder. A non-zero
+    /// Maps drive Z: to the network share of the site settings (ShareAddress, ShareUser,
+    /// SharePassword in Web.config) only when Z: is absent, then creates the folder. A non-zero
     /// connection result throws with that code and nothing is created.
     /// </summary>
     public static bool CreateDirectory(String path) {
         uint Result = 0;
         if (!System.IO.Directory.Exists("Z:")) {
-            Result = WNetHelper.WNetAddConnection("comp-1/user-1", "123456", "//192.168.0.9/share", "Z:");
+            System.Collections.Specialized.NameValueCollection settings = System.Configuration.ConfigurationManager.AppSettings;
+            Result = WNetHelper.WNetAddConnection(settings["ShareUser"], settings["SharePassword"], settings["ShareAddress"], "Z:");
         }
         if (Result.Equals(0)) {
             System.IO.Directory.CreateDirectory(path);
@@ -404,9 +406,14 @@ public class AudioPlayer {
                             int retvalue = RecordVoice.ConvertFile(HTinfo.Path, tmstr, amplification);
                             if (retvalue == 0) {
                                 // The play log records the current session user. Playlog throws
-                                // when its database is missing, and the catch below turns that
-                                // into an empty result.
-                                Playlog.saveplaylog(HTinfo, (Security.UserSecurityInfo)System.Web.HttpContext.Current.Session["currentuser"]);
+                                // when its database is missing; the converted copy is deleted
+                                // and the catch below turns that into an empty result.
+                                try {
+                                    Playlog.saveplaylog(HTinfo, (Security.UserSecurityInfo)System.Web.HttpContext.Current.Session["currentuser"]);
+                                } catch (Exception) {
+                                    MyFileAccess.MyDeleteFile(tmstr);
+                                    throw;
+                                }
                                 return tmstr;
                             } else {
                                 return "";

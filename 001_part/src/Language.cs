@@ -329,9 +329,8 @@ public class Language
                 if (!(ct is System.Web.UI.Page))
                 {
                     // Each column header is looked up by its current HeaderText, and both the
-                    // rendered header cell and the column definition are updated. HeaderRow must
-                    // exist, so the grid must already be bound. Controls inside the grid are not
-                    // walked.
+                    // rendered header cell, when the grid is bound and has one, and the column
+                    // definition are updated. Controls inside the grid are not walked.
                     if (ct is GridView)
                     {
                         for (int j = 0; j < ((GridView)ct).Columns.Count; j++)
@@ -341,7 +340,8 @@ public class Language
                             // comes back as itself, so it is rewritten with the same text.
                             if (txt != "")
                             {
-                                ((GridView)ct).HeaderRow.Cells[j].Text = txt;
+                                if (((GridView)ct).HeaderRow != null)
+                                    ((GridView)ct).HeaderRow.Cells[j].Text = txt;
                                 ((GridView)ct).Columns[j].HeaderText = txt;
                             }
                         }
@@ -349,7 +349,8 @@ public class Language
                         // is set to a fixed English label; this needs at least three columns.
                         if (MyVersion.VERSION.ToUpper().Equals("1.00A49S1"))
                         {
-                            ((GridView)ct).HeaderRow.Cells[2].Text = "Line Number";
+                            if (((GridView)ct).HeaderRow != null)
+                                ((GridView)ct).HeaderRow.Cells[2].Text = "Line Number";
                             ((GridView)ct).Columns[2].HeaderText = "Line Number";
                         }
                     }
@@ -511,8 +512,7 @@ public class Language
     private static Hashtable GetUserLanguageMap()
     {
         Hashtable htmap = new Hashtable();
-        // Also stores the USER.lan path in the shared static field.
-        string path = sLanguagePath = MyServer.GetPath("~/") + "USER.lan";
+        string path = MyServer.GetPath("~/") + "USER.lan";
 
         if (File.Exists(path))
         {

@@ -45,8 +45,9 @@ public class Log
     }
 
     /// <summary>
-    /// 保存
+    /// 保存（一次一个线程）
     /// </summary>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
     public static void SaveLog(string sContent)
     {
         System.DateTime dt = DateTime.Now;

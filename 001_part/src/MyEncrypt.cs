@@ -101,7 +101,7 @@ public class MyEncrypt
 
             Stream.Write(Buffer, 0, Buffer.Length);
             Stream.FlushFinalBlock();
-            FileStream fileOut = File.OpenWrite(savePath);
+            FileStream fileOut = File.Create(savePath);
             foreach (byte b in ms.ToArray())
             {
                 fileOut.WriteByte(b);
@@ -203,7 +203,7 @@ public class MyEncrypt
 
             Stream.Write(Buffer, 0, Buffer.Length);
             Stream.FlushFinalBlock();
-            FileStream fileOut = File.OpenWrite(savePath);
+            FileStream fileOut = File.Create(savePath);
             foreach (byte b in ms.ToArray())
             {
                 fileOut.WriteByte(b);

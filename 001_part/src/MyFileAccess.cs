@@ -42,7 +42,7 @@ public partial class MyFileAccess
         string sWork = sTextFilePath.Trim();
         try
         {
-            using (StreamWriter sw = new StreamWriter(sTextFilePath))
+            using (StreamWriter sw = new StreamWriter(sWork))
             {
                 //将前面存储的文本内容写进去 
                 sw.Write(sContent);

@@ -71,7 +71,7 @@ public class MyServer
     /// <param name="url"></param>
     public static void OpenUrl(Page pg, string url)
     {
-        WriteJs(pg, "OpenUrl", "<script>window.open('" + url + "');</Script>");
+        WriteJs(pg, "OpenUrl", "<script>window.open('" + HttpUtility.JavaScriptStringEncode(url) + "');</Script>");
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public class MyServer
 
         // The named target 'cFrameID' makes repeated opens reuse one window, sized 710 by 330 with
         // no toolbars or scrollbars.
-        WriteJs(pg, "OpenUrlOnce", "<script>window.open('" + url + "', 'cFrameID', 'toolbar=no,location=no,directories=no,status=no,menubar=no,scrollbars=no,resizable=no,width=710,height=330');</Script>");
+        WriteJs(pg, "OpenUrlOnce", "<script>window.open('" + HttpUtility.JavaScriptStringEncode(url) + "', 'cFrameID', 'toolbar=no,location=no,directories=no,status=no,menubar=no,scrollbars=no,resizable=no,width=710,height=330');</Script>");
     }
 
     /// <summary>
@@ -103,7 +103,7 @@ public class MyServer
     /// <param name="msg"></param>
     public static void Msgbox(System.Web.UI.Page pg, string msg)
     {
-        WriteJs(pg, "Msgbox", "<script>alert('" + msg + "')</script>");
+        WriteJs(pg, "Msgbox", "<script>alert('" + HttpUtility.JavaScriptStringEncode(msg) + "')</script>");
     }
 
     /// <summary>

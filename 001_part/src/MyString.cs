@@ -186,7 +186,7 @@ public class MyString
 				{
 				    if (result.Length>len)
 					{
-						return result.Substring(0, len);
+						return (direction<0) ? result.Substring(result.Length - len) : result.Substring(0, len);
 					}
 				}
 			}
@@ -226,6 +226,10 @@ public class MyString
             return false;
         }
     }
+    /// <summary>
+    /// 一个范围最多分解出的数字个数
+    /// </summary>
+    private const int MAX_RANGE_COUNT = 10000;
     /// <summary>
     /// 将条件分解成合法的数组 条件之间用";"进行分割数字和字符的条件可以指定为"-"
     /// </summary>
@@ -288,9 +292,14 @@ public class MyString
                             nMinValue = MyUtil.ParseToInteger(subNewNumberConditionList[1]);
                         }
 
-                        for (int j = nMinValue; j <= nMaxValue; j++)
+                        // a range gives at most MAX_RANGE_COUNT numbers, from its lower end
+                        if (nMaxValue - nMinValue >= MAX_RANGE_COUNT)
                         {
-                            NewNumberConditionList.Add(j);
+                            nMaxValue = nMinValue + MAX_RANGE_COUNT - 1;
+                        }
+                        for (long j = nMinValue; j <= nMaxValue; j++)
+                        {
+                            NewNumberConditionList.Add((int)j);
                         }
                     }
                 }

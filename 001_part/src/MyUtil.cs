@@ -33,7 +33,7 @@ public class MyUtil {
 
     public static int LongToInt(long val) {
         try {
-            return (int)val;
+            return checked((int)val);
         } catch (Exception e) {
             Debug.Errdeal(e);
             return 0;

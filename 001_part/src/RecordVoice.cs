@@ -187,6 +187,7 @@ public class RecordVoice
                         //新华互联2.x版本
                         if (MyVersion.VERSION.ToUpper().Equals("1.00A49S3"))
                         {
+                            System.Web.HttpContext.Current.Session["userconvertchannel"] = -1;
                             return g729_2_mp3(path, target);
                         }
                         else
@@ -261,6 +262,11 @@ public class RecordVoice
                 case "NTC":
                 case "VD8":
                 case "FH2":
+                    if (!type.ToUpper().Equals("FH2") && MyVersion.VERSION.ToUpper().Equals("1.00A49S3"))
+                    {
+                        // g729_2_mp3 in StartConvert has finished when it returns
+                        return 100;
+                    }
                     int userconvertchannel = (int)System.Web.HttpContext.Current.Session["userconvertchannel"];
                     if (userconvertchannel >= 0 && userconvertchannel < 16)
                     {
@@ -270,6 +276,7 @@ public class RecordVoice
                 case "DEC":
                     return cvt_GetConvertProgress();
                 case "WAV":
+                case "MP3":
                     return 100;
             }
             return -1;
@@ -342,15 +349,16 @@ public class RecordVoice
                         DateTime StartTime = DateTime.Now;
                         long ProcessTime = 0;
                         long ProcessProgress = 0;
-                        while ((ProcessProgress >= 0) && ((ProcessProgress < 100) && (ProcessTime < 120)))
+                        // progress: -1 failed, -15 converting, -16 done, 0-100 percent
+                        while (((ProcessProgress >= 0) || (ProcessProgress == -15)) && ((ProcessProgress < 100) && (ProcessTime < 120)))
                         {
                             System.Threading.Thread.Sleep(1000);
                             ProcessProgress = GetProgress(sourceformat);
                             ProcessTime = MyDateTime.GetDateDiffWithSecond(StartTime, DateTime.Now);
                         }
-                        if ((ProcessProgress < 100) && (ProcessTime >= 120))
+                        if ((ProcessProgress == -1) || ((ProcessProgress < 100) && (ProcessProgress != -16) && (ProcessTime >= 120)))
                         {
-                            Log.SaveLog("Convert Overtime, Source = " + sourcefile + " Target" + target);
+                            Log.SaveLog("Convert failed or overtime (" + ProcessProgress.ToString() + "), Source = " + sourcefile + " Target" + target);
                             return -1;
                         }
                         else
@@ -365,7 +373,7 @@ public class RecordVoice
                                 {
                                     amplification = 10;
                                 }
-                                string boosttarget = target.Replace(".", "_boost.");
+                                string boosttarget = target.Insert(target.LastIndexOf('.'), "_boost");
                                 if (VoiceBoost(target, boosttarget, (float)amplification) == 0)
                                 {
                                     if (System.IO.File.Exists(boosttarget) && System.IO.File.Exists(target))

@@ -109,6 +109,7 @@ public class ServerList
         {
             try
             {
+                CheckParaPath();
                 string sql = "select * from serverlist where [webname] = '" + SqlQuote(ServerName) + "'";
                 System.Data.DataView myView = MsAccess.ExecuteQueryForDataView(MsAccess.ConnectDatabase(sWebParaPath, ""), sql);
                 if (myView != null && myView.Count == 1)
