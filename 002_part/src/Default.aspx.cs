@@ -15,6 +15,16 @@ public partial class _Default : System.Web.UI.Page
     #region function
 
     /// <summary>
+    /// one CSV field: quoted, with its quotes doubled, when it holds a comma, a quote or a line break
+    /// </summary>
+    private static string CsvField(string value)
+    {
+        if (value.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        return value;
+    }
+
+    /// <summary>
     /// binding gridview with query condition
     /// </summary>
     private void BindRecord(string sql)
@@ -339,7 +349,11 @@ public partial class _Default : System.Web.UI.Page
             {
                 grdRecord.PageIndex = e.NewPageIndex;
                 Session["pageindexbeforeplay"] = e.NewPageIndex;
-                ShowResult();
+                // the page of the list on show
+                if (MyUtil.NoNullString(Session["lastsql"]) == "")
+                    ShowResult();
+                else
+                    BindRecord(MyUtil.NoNullString(Session["lastsql"]));
                 grdRecord.SelectedIndex = -1;
             }
         }
@@ -364,7 +378,7 @@ public partial class _Default : System.Web.UI.Page
         try
         {
             string strFullname = grdRecord.DataKeys[e.NewSelectedIndex].Value.ToString();
-            strFullname = strFullname.Replace("#", "%23");
+            strFullname = HttpUtility.UrlEncode(strFullname);
             if (strFullname.Substring(strFullname.Length - 5, 1).ToUpper().Equals("E"))
                 MyServer.OpenUrlOnce(this, "RecordPlayer1.aspx?fullname=" + strFullname);
             else
@@ -413,9 +427,9 @@ public partial class _Default : System.Web.UI.Page
                         {
                             for (int i = 1; i < grdRecord.Columns.Count; i++) {
                                 if (i < grdRecord.Columns.Count - 1)
-                                    strOutput = strOutput + grdRecord.Columns[i].HeaderText + ",";
+                                    strOutput = strOutput + CsvField(grdRecord.Columns[i].HeaderText) + ",";
                                 else
-                                    strOutput += grdRecord.Columns[i].HeaderText;
+                                    strOutput += CsvField(grdRecord.Columns[i].HeaderText);
                             }
                             w.WriteLine(strOutput);
                             int intCount=0;
@@ -434,17 +448,17 @@ public partial class _Default : System.Web.UI.Page
                                     System.Threading.Thread.Sleep(1);                                
                                 flgCommitCount++;
 		                        strOutput = "";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Chnl"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Telno"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["DTMF"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Time"]) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Chnl"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Telno"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["DTMF"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Time"])) + ",";
                                 strOutput = strOutput + MyDateTime.Parse(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Duration"])).ToString("HH:mm:ss") + ",";                              
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["TypeText"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Username"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["EXT"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Dept"]) + ",";
-                                strOutput = strOutput + MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Keep"]) + ",";
-                                strOutput += MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Remark"]);
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["TypeText"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Username"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["EXT"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Dept"])) + ",";
+                                strOutput = strOutput + CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Keep"])) + ",";
+                                strOutput += CsvField(MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Remark"]));
 
                                 w.WriteLine(strOutput);
                             }
@@ -457,6 +471,8 @@ public partial class _Default : System.Web.UI.Page
                     catch (Exception err)
                     {
                         System.Console.WriteLine("!AppendLine " + err.Message);
+                        MyFileAccess.MyDeleteFile(strFullname);
+                        throw;
                     }
                 }
                 else

@@ -162,9 +162,6 @@ public partial class MyLogin : System.Web.UI.Page
             lblMessage.Text = "Operation Not Permitted.";
             return;
         } 
-        //Use SQL Server Database
-        WebMisc.Instance().Misc.UseSQLServerDatabse = chkUseSQLServer.Checked;
-        WebMisc.Instance().SaveWebMisc();
 
         Security.UserSecurityInfo sec;
         string inputname = txtUserName.Text.Trim();
@@ -176,6 +173,10 @@ public partial class MyLogin : System.Web.UI.Page
             {
                 if (sec.NoExpired || ((DateTime.Now >= sec.StartUseDate) && (DateTime.Now <= sec.EndUseDate)))
                 {
+                    //Use SQL Server Database
+                    WebMisc.Instance().Misc.UseSQLServerDatabse = chkUseSQLServer.Checked;
+                    WebMisc.Instance().SaveWebMisc();
+
                     Session["currentuser"] = sec;
                     Session["userquerylimit"] = Record.MakeUserSecurityCondition(sec);
                     FormsAuthentication.SetAuthCookie(sec.UserName, false);

@@ -107,11 +107,12 @@ public class PlayLogManager : System.Web.UI.Page
     {
         string username=txtUsername.Text.Trim();
         string timestart;
-        timestart = ddlOperationStartYear.SelectedValue + "-" + ddlOperationStartMonth.SelectedValue + "-" + ddlOperationStartDay.SelectedValue;
+        // a day past the end of the month is the month's last day
+        timestart = ddlOperationStartYear.SelectedValue + "-" + ddlOperationStartMonth.SelectedValue + "-" + Math.Min(int.Parse(ddlOperationStartDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlOperationStartYear.SelectedValue), int.Parse(ddlOperationStartMonth.SelectedValue))).ToString("00");
         string hourstart;
         hourstart = ddlOperationStartHour.SelectedValue + ":" + ddlOperationStartMin.SelectedValue + ":" + ddlOperationStartSec.SelectedValue;
         string timeend;
-        timeend = ddlOperationEndYear.SelectedValue + "-" + ddlOperationEndMonth.SelectedValue + "-" + ddlOperationEndDay.SelectedValue;
+        timeend = ddlOperationEndYear.SelectedValue + "-" + ddlOperationEndMonth.SelectedValue + "-" + Math.Min(int.Parse(ddlOperationEndDay.SelectedValue), DateTime.DaysInMonth(int.Parse(ddlOperationEndYear.SelectedValue), int.Parse(ddlOperationEndMonth.SelectedValue))).ToString("00");
         string hourend;
         hourend = ddlOperationEndHour.SelectedValue + ":" + ddlOperationEndMin.SelectedValue + ":" + ddlOperationEndSec.SelectedValue;
         string sqlstr;

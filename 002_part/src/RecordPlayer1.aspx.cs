@@ -235,9 +235,9 @@ public class RecordPlayer1 : System.Web.UI.Page
     private void SetDownloadPath(string path)
     {
         hplDownloadWavFile.NavigateUrl = "MyTmpPage.aspx?p1="
-                                        + "c002".Replace("#", "%23")
+                                        + "c002"
                                         + "&p2=" 
-                                        + path.Trim();
+                                        + HttpUtility.UrlEncode(path.Trim());
         hplDownloadWavFile.Target = "_blank";
     }
     /// <summary>
@@ -286,7 +286,7 @@ public class RecordPlayer1 : System.Web.UI.Page
                 needkey = false;
                 HiddenField1.Value = "true";
                 AudioPlayer.AudioInfo info = GetPlayer().GetCurrentAudioInfo();
-                MyServer.OpenUrlOnce(Page, "RecordPlayer.aspx?fullname=" + info.FileName.Replace("#", "%23"));
+                MyServer.OpenUrlOnce(Page, "RecordPlayer.aspx?fullname=" + HttpUtility.UrlEncode(info.FileName));
             }
 
             FileInfo fi = new FileInfo(target);

@@ -13,7 +13,7 @@ public class Default2 : System.Web.UI.Page
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        string rcdname = Server.UrlDecode(Request.Params["rcdname"].Trim());
+        string rcdname = Server.UrlDecode(MyUtil.NoNullString(Request.Params["rcdname"]).Trim());
         string result = "";
         
         try
@@ -27,7 +27,7 @@ public class Default2 : System.Web.UI.Page
                 Response.End(); 
             }
         }
-        catch (Exception ex)
+        catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
         {
             Debug.Errdeal(ex);
         }
@@ -158,10 +158,10 @@ public class Default2 : System.Web.UI.Page
                         response = response + "<direction>" + GetText_CallDirection(direction) + "</direction>\r\n";
                         response = response + "<callduration>" + MyDateTime.GetDateDiff(MyDateTime.Parse(capticks), DateTime.Now) + "</callduration>";
                         response = response + "<recordduration>" + MyDateTime.GetDateDiff(MyDateTime.Parse(rcdticks), DateTime.Now) + "</recordduration>";
-                        response = response + "<callingnumber>" + callingnumber + "</callingnumber>";
-                        response = response + "<callednumber>" + callednumber + "</callednumber>";
+                        response = response + "<callingnumber>" + System.Security.SecurityElement.Escape(callingnumber) + "</callingnumber>";
+                        response = response + "<callednumber>" + System.Security.SecurityElement.Escape(callednumber) + "</callednumber>";
                         response = response + "<state>" + GetText_State(state) + "</state>";//空闲通道无法显示
-                        response = response + "<remark>" + remark + "</remark>";
+                        response = response + "<remark>" + System.Security.SecurityElement.Escape(remark) + "</remark>";
                         response = response + "<forecolor>" + GetChannelColorByState(MyUtil.ParseToInteger(state)) + "</forecolor>";
                         response = response + "<bgcolor>#FFFF80</bgcolor>";
                         response = response + "</ch>";

@@ -309,10 +309,10 @@ public class RecordPlayer : System.Web.UI.Page, System.Web.SessionState.IRequire
 
     private void SetDownloadPath(string path)
     {
-        this.hplDownloadWavFile.NavigateUrl = "MyTmpPage.aspx?p1=" + "c002".Replace("#", "%23") + "&p2=" + path.Trim();
+        this.hplDownloadWavFile.NavigateUrl = "MyTmpPage.aspx?p1=" + "c002" + "&p2=" + HttpUtility.UrlEncode(path.Trim());
         this.hplDownloadWavFile.Target = "_blank";
 
-        Log.SaveLog("set download path [MyTmpPage.aspx?p1=" + "c002".Replace("#", "%23") + "&p2=" + path.Trim() + "]");
+        Log.SaveLog("set download path [" + this.hplDownloadWavFile.NavigateUrl + "]");
     }
 
     private bool CheckUsbKey()
@@ -352,7 +352,7 @@ public class RecordPlayer : System.Web.UI.Page, System.Web.SessionState.IRequire
             if(MyUtil.NoNullBool(HttpContext.Current.Session["isencryptfile"]) == true)
             {
                 aInfo = GetPlayer().GetCurrentAudioInfo();
-                MyServer.OpenUrlOnce(this.Page, "RecordPlayer1.aspx?fullname=" + aInfo.FileName.Replace("#", "%23"));
+                MyServer.OpenUrlOnce(this.Page, "RecordPlayer1.aspx?fullname=" + HttpUtility.UrlEncode(aInfo.FileName));
             }
             else
             {
