@@ -29,7 +29,7 @@ public partial class public_DataCollection : System.Web.UI.Page
             catch (Exception se)
             {
                 System.Console.Write(se.StackTrace);
-                strMsg = "<error><message>" + se.Message + "</message><StackTrace>" + se.StackTrace + "</StackTrace></error>";
+                strMsg = "<error><message>" + System.Security.SecurityElement.Escape(se.Message) + "</message><StackTrace>" + System.Security.SecurityElement.Escape(se.StackTrace) + "</StackTrace></error>";
                 Response.Write( strMsg);
             }
         }
@@ -43,7 +43,7 @@ public partial class public_DataCollection : System.Web.UI.Page
     /// <returns>查询结果Xml</returns>
     private String getResponse(String dt1, String dt2)
     {
-        String result = "<?xml version='1.0' encoding='utf-8'?><recorddata count = \"0\">";
+        String result = "<?xml version='1.0' encoding='utf-8'?><recordlist count = \"0\">";
         try
         {
             String sql = "";
@@ -68,16 +68,16 @@ public partial class public_DataCollection : System.Web.UI.Page
                 for (int i = 0; i < dv.Count; i++)
                 {
                     fragement = "<record>";
-                    fragement += "<ch>" + MyUtil.NoNullString(dv.Table.Rows[i]["chnl"]) + "</ch>";
-                    fragement += "<dept>" + MyUtil.NoNullString(dv.Table.Rows[i]["dept"]).ToString() + "</dept>";
+                    fragement += "<ch>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["chnl"])) + "</ch>";
+                    fragement += "<dept>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["dept"]).ToString()) + "</dept>";
                     //in out direction.0 is out ,1 is in ,in is default.
                     fragement += "<direction>" + (MyUtil.NoNullString(dv.Table.Rows[i]["type"]).Equals("OUT") ? "0" : "1") + "</direction>";
-                    fragement += "<channelnumber>" + MyUtil.NoNullString(dv.Table.Rows[i]["telno"]) + "</channelnumber>";
-                    fragement += "<dialnumber>" + MyUtil.NoNullString(dv.Table.Rows[i]["dtmf"]) + "</dialnumber>";
+                    fragement += "<channelnumber>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["telno"])) + "</channelnumber>";
+                    fragement += "<dialnumber>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["dtmf"])) + "</dialnumber>";
                     fragement += "<time>" + MyUtil.NoNullString(dv.Table.Rows[i]["time"]) + "</time>";
                     fragement += "<duration>" + MyUtil.NoNullInt(dv.Table.Rows[i]["rcd_duration_sec"]).ToString() + "</duration>";
-                    fragement += "<vocpath>" + MyUtil.NoNullString(dv.Table.Rows[i]["vocpath"]).ToString() + "</vocpath>";
-                    fragement += "<filename>" + MyUtil.NoNullString(dv.Table.Rows[i]["fullname"]).ToString() + "</filename>";
+                    fragement += "<vocpath>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["vocpath"]).ToString()) + "</vocpath>";
+                    fragement += "<filename>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["fullname"]).ToString()) + "</filename>";
 
                     fragement += "</record>";
                     result += fragement;
@@ -89,7 +89,7 @@ public partial class public_DataCollection : System.Web.UI.Page
         }
         catch (MyException e)
         {
-            result = "<error><message>" + e.Message + "</message><StackTrace>" + e.StackTrace + "</StackTrace></error>";
+            result = "<error><message>" + System.Security.SecurityElement.Escape(e.Message) + "</message><StackTrace>" + System.Security.SecurityElement.Escape(e.StackTrace) + "</StackTrace></error>";
             return result;
         }
         return result;
