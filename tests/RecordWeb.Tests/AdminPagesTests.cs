@@ -113,6 +113,7 @@ public class AdminPagesTests
     {
         var page = new Browser(site).Login("admin", "admin").Get("ChannelStatus.aspx?rcdname=refreshme");
         Assert.Contains("_default.aspx?rcdname=refreshme", page.Html);
+        Assert.Equal(System.Net.HttpStatusCode.OK, new Browser(site).Login("admin", "admin").Get("_default.aspx").Status);
         var status = Status();
         Assert.Equal("yes", status.Element("rcd").Element("run").Value);
         Assert.Equal(new[] { "recording", "ring", "idle", "open" }, status.Elements("ch").Select(c => c.Element("state").Value));
@@ -138,29 +139,26 @@ public class AdminPagesTests
     public void DataServiceAnswersTheRecordsBetweenTwoTimesWithoutLogin()
     {
         string day = DateTime.Now.ToString("yyyyMMdd");
-        var records = XDocument.Parse(new Browser(site).Get($"public_DataCollection.aspx?dt1={day}093000&dt2={day}120000").Html).Root;
+        site.Sql("mdr/RecordV1.mdb", $"update record set dept = 'R&D' where fullname = '{day}093015_ch02.mp3'");
+        XElement records;
+        try { records = XDocument.Parse(new Browser(site).Get($"public_DataCollection.aspx?dt1={day}093000&dt2={day}120000").Html).Root; }
+        finally { site.Sql("mdr/RecordV1.mdb", $"update record set dept = 'Sales' where fullname = '{day}093015_ch02.mp3'"); }
+        Assert.Equal("R&D", records.Elements("record").Single(r => r.Element("filename").Value == day + "093015_ch02.mp3").Element("dept").Value);
         Assert.Equal("4", records.Attribute("count").Value);
         Assert.Equal(new[] { "02|0|13900000002|45", "03|1||20", "01|1||120", "02|0|13900000005|30" },
             records.Elements("record").OrderBy(r => r.Element("filename").Value)
                 .Select(r => string.Join("|", r.Element("ch").Value, r.Element("direction").Value, r.Element("dialnumber").Value, r.Element("duration").Value)));
-        string error = new Browser(site).Get("public_DataCollection.aspx?dt1=2026&dt2=20261218").Html;
-        Assert.StartsWith("<error><message>Index and length must refer to a location within the string.", error);
-        Assert.Contains("</StackTrace></error>", error);
+        var error = XElement.Parse(new Browser(site).Get("public_DataCollection.aspx?dt1=2026&dt2=20261218").Html);
+        Assert.StartsWith("Index and length must refer to a location within the string.", error.Element("message").Value);
+        Assert.NotEmpty(error.Element("StackTrace").Value);
     }
 
     [Fact]
     public void StartingTheApplicationEmptiesTheTemporaryFolders()
     {
-        Directory.CreateDirectory(site.SitePath("tmpplay"));
         Directory.CreateDirectory(site.SitePath("tmpdownload"));
-        File.WriteAllText(site.SitePath("tmpplay", "left.WAV"), "x");
         File.WriteAllText(site.SitePath("tmpdownload", "left.csv"), "x");
-        File.SetLastWriteTime(site.SitePath("Web.config"), DateTime.Now);
-        for (int i = 0; i < 60 && File.Exists(site.SitePath("tmpplay", "left.WAV")); i++)
-        {
-            Thread.Sleep(1000);
-            new Browser(site).Get("ErrPage.aspx");
-        }
+        site.Restart();
         Assert.False(File.Exists(site.SitePath("tmpplay", "left.WAV")));
         Assert.False(File.Exists(site.SitePath("tmpdownload", "left.csv")));
     }

@@ -95,12 +95,36 @@ public class LoginTests
     }
 
     [Fact]
-    public void TheSqlServerBoxIsSaved()
+    public void TheSqlServerBoxIsSavedByALogin()
     {
         var browser = new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", "on"));
-        Assert.Equal("1", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
-        browser.Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", null));
         Assert.Equal("0", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
+        browser.Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "admin"), ("chkUseSQLServer", "on"));
+        Assert.Equal("1", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
+        Assert.EndsWith("/Default.aspx", browser.Address);
+        new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "admin"), ("chkUseSQLServer", null));
+        Assert.Equal("0", site.Sql("WebParas.mdb", "select UseSQLServerDatabse from WebMisc"));
+    }
+
+    [Fact]
+    public void BothLanguagePacksLoadFromTheirOwnFiles()
+    {
+        string lan = site.SitePath("Language.lan");
+        site.Sql("USER.lan", "update Language set USR = 'Pas d''enregistrement.' where LanguageID = 'Msg_NoData'");
+        try
+        {
+            // the main pack is found missing once and read again
+            File.Move(lan, lan + ".away");
+            try { site.Restart(); }
+            finally { File.Move(lan + ".away", lan); }
+            var browser = new Browser(site).Get("Login.aspx").Event("ddlLanguage", "", ("ddlLanguage", "CHS"));
+            Assert.Equal("登录", browser.Page.GetElementById("btnLogin").GetAttribute("value"));
+            // a translation with an apostrophe stays whole in a message box
+            browser.Event("ddlLanguage", "", ("ddlLanguage", "FRE")).Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "admin"));
+            browser.Post("btnShowResult", ("ddlRecordStartYear", "2025"), ("ddlRecordEndYear", "2025")).Post("btnExportExcel");
+            Assert.Equal("Pas d'enregistrement.", browser.Alert());
+        }
+        finally { site.Sql("USER.lan", "update Language set USR = 'Aucune donnée.' where LanguageID = 'Msg_NoData'"); }
     }
 
     [Fact]

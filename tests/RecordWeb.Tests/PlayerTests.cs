@@ -126,6 +126,30 @@ public class PlayerTests
     }
 
     [Fact]
+    public void ANameWithAnApostropheAndAnAmpersandKeepsItsAddresses()
+    {
+        string name = Day + "160000_ch01_O'Brien&CoE.wav", file = site.SitePath("mdr", "voc", Day, name);
+        Site.Copy(site.SitePath("mdr", "voc", Day, Day + "140000_ch03E.wav"), file);
+        site.Sql("mdr/RecordV1.mdb", "insert into record (Fullname, VocPath, chnl, type, TypeText, Duration, Time, telno, Keep) values " +
+            $"('{name.Replace("'", "''")}', '{site.SitePath("mdr", "voc")}', '01', 'IN', 'Call in', '00:00:05', '{DateTime.Now:yyyy-MM-dd} 16:00:00', '8001', 'N')");
+        try
+        {
+            var browser = new Browser(site).Login("admin", "admin");
+            string opened = browser.Event("grdRecord", "Select$0").Opened();
+            Assert.Equal(name, System.Web.HttpUtility.ParseQueryString(opened.Split('?')[1])["fullname"]);
+            var player = browser.Get(opened);
+            Assert.EndsWith("16:00:00", player.Text("lblStartTimeInfo"));
+            string link = player.Page.GetElementById("hplDownloadWavFile").GetAttribute("href");
+            Assert.Equal(Path.GetFileName(TmpFile(player)), System.Web.HttpUtility.ParseQueryString(link.Split('?')[1])["p2"]);
+        }
+        finally
+        {
+            site.Sql("mdr/RecordV1.mdb", $"delete from record where fullname = '{name.Replace("'", "''")}'");
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
     public void SaveStoresTheRemarkAndTheImportantFlag()
     {
         var player = Player(5);

@@ -110,13 +110,16 @@ public class RecordListTests
     [Fact]
     public void ExportWritesTheListedRecordsAsCsv()
     {
+        string record = $"where fullname = '{DateTime.Now:yyyyMMdd}093015_ch02.mp3'";
+        site.Sql("mdr/RecordV1.mdb", "update record set remark = 'call back, \"soon\"' " + record);
         var browser = new Browser(site).Login("admin", "admin").Post("btnShowResult", ("txtChannel", "2"));
         string url = browser.Post("btnExportExcel").Opened();
+        site.Sql("mdr/RecordV1.mdb", "update record set remark = 'call back' " + record);
         Assert.StartsWith("MyTmpPage.aspx?p1=c003&p2=RecordData", url);
         var lines = Encoding.UTF8.GetString(browser.Bytes(url)).TrimStart('\uFEFF').Trim().Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
         Assert.Equal("Channel,Channel number,Dial number,Time,Duration,Call type,User name,Extension,Department,Important,Remark", lines[0]);
         Assert.Equal(3, lines.Length);
-        Assert.EndsWith(",00:00:45,Call out,bob,12,Sales,Y,call back", lines[2]);
+        Assert.EndsWith(",00:00:45,Call out,bob,12,Sales,Y,\"call back, \"\"soon\"\"\"", lines[2]);
         Assert.StartsWith("02,8002,13900000002,", lines[2]);
     }
 
@@ -168,12 +171,12 @@ public class RecordListTests
         var browser = new Browser(site).Login("admin", "admin");
         try
         {
-            new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", "on"));
+            new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "admin"), ("chkUseSQLServer", "on"));
             browser.Post("btnShowResult");
         }
         finally
         {
-            new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "wrong"), ("chkUseSQLServer", null));
+            new Browser(site).Get("Login.aspx").Post("btnLogin", ("txtUserName", "admin"), ("txtPassword", "admin"), ("chkUseSQLServer", null));
         }
         string log = File.ReadAllText(site.SitePath("RunLog.txt"));
         Assert.Contains($"[time] between #{Today} 00:00:00# and #{Today} 23:59:59#", log);

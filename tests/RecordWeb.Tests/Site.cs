@@ -54,6 +54,19 @@ public class Site : IDisposable
         File.Copy(from, to, true);
     }
 
+    /// <summary>Restarts the application, as a changed Web.config does, and waits until its start has emptied tmpplay.</summary>
+    public void Restart()
+    {
+        Directory.CreateDirectory(SitePath("tmpplay"));
+        File.WriteAllText(SitePath("tmpplay", "left.WAV"), "x");
+        File.SetLastWriteTime(SitePath("Web.config"), DateTime.Now);
+        for (int i = 0; i < 60 && File.Exists(SitePath("tmpplay", "left.WAV")); i++)
+        {
+            Thread.Sleep(1000);
+            new Browser(this).Get("ErrPage.aspx");
+        }
+    }
+
     public string SitePath(params string[] parts) => Path.Combine(new[] { Root }.Concat(parts).ToArray());
 
     /// <summary>Runs SQL on one of the site's databases (SQLite files here) and returns its output.</summary>
@@ -137,7 +150,12 @@ public class Browser
     }
 
     /// <summary>The address that the page's script opens in a window.</summary>
-    public string Opened() => System.Text.RegularExpressions.Regex.Match(Html, @"window\.open\('([^']*)'").Groups[1].Value;
+    public string Opened() => System.Text.RegularExpressions.Regex.Unescape(
+        System.Text.RegularExpressions.Regex.Match(Html, @"window\.open\('((?:[^'\\]|\\.)*)'").Groups[1].Value);
+
+    /// <summary>The text of the page's alert box.</summary>
+    public string Alert() => System.Text.RegularExpressions.Regex.Unescape(
+        System.Text.RegularExpressions.Regex.Match(Html, @"alert\('((?:[^'\\]|\\.)*)'\)").Groups[1].Value);
 
     public Browser Login(string user, string password) =>
         Get("Login.aspx").Post("btnLogin", ("txtUserName", user), ("txtPassword", password));
