@@ -350,10 +350,11 @@ public partial class _Default : System.Web.UI.Page
                 grdRecord.PageIndex = e.NewPageIndex;
                 Session["pageindexbeforeplay"] = e.NewPageIndex;
                 // the page of the list on show
-                if (MyUtil.NoNullString(Session["lastsql"]) == "")
+                string sql = MyUtil.NoNullString(Session["lastsql"]);
+                if (sql == "")
                     ShowResult();
                 else
-                    BindRecord(MyUtil.NoNullString(Session["lastsql"]));
+                    BindRecord(sql);
                 grdRecord.SelectedIndex = -1;
             }
         }

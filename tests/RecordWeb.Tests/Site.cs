@@ -150,12 +150,14 @@ public class Browser
     }
 
     /// <summary>The address that the page's script opens in a window.</summary>
-    public string Opened() => System.Text.RegularExpressions.Regex.Unescape(
-        System.Text.RegularExpressions.Regex.Match(Html, @"window\.open\('((?:[^'\\]|\\.)*)'").Groups[1].Value);
+    public string Opened() => FirstArgument(@"window\.open");
 
     /// <summary>The text of the page's alert box.</summary>
-    public string Alert() => System.Text.RegularExpressions.Regex.Unescape(
-        System.Text.RegularExpressions.Regex.Match(Html, @"alert\('((?:[^'\\]|\\.)*)'\)").Groups[1].Value);
+    public string Alert() => FirstArgument("alert", @"\)");
+
+    /// <summary>The first argument, a JavaScript string, of the page script's call to a function, followed by the pattern after.</summary>
+    private string FirstArgument(string function, string after = "") => System.Text.RegularExpressions.Regex.Unescape(
+        System.Text.RegularExpressions.Regex.Match(Html, function + @"\('((?:[^'\\]|\\.)*)'" + after).Groups[1].Value);
 
     public Browser Login(string user, string password) =>
         Get("Login.aspx").Post("btnLogin", ("txtUserName", user), ("txtPassword", password));
