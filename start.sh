@@ -13,7 +13,7 @@ odbc=$(dpkg -L libsqliteodbc | grep '/libsqlite3odbc\.so$' | head -n 1)
 mkdir -p "$build"
 
 # the site's DLL
-if [ ! -f "$root/web/bin/RecordWeb.dll" ] || [ -n "$(find "$root"/00?_* "$root/stubs" -name '*.cs' -newer "$root/web/bin/RecordWeb.dll")" ]; then
+if [ ! -f "$root/web/bin/RecordWeb.dll" ] || [ -n "$(find "$root/src" "$root/stubs" -name '*.cs' -newer "$root/web/bin/RecordWeb.dll")" ]; then
   dotnet build "$root/RecordWeb.csproj" -nologo -v q >&2
 fi
 if [ "$site" != "$root/web" ]; then
