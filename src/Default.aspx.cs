@@ -226,8 +226,8 @@ public partial class _Default : System.Web.UI.Page
 
         lblMessage.Text = "";
 
-        chkOutNoAnswer.Visible = "1.00A56".ToUpper().Equals("1.00A49S1");
-        btnOperationLog.Visible = "1.00A56".ToUpper().Equals("1.00A51S1");
+        chkOutNoAnswer.Visible = MyVersion.VERSION.ToUpper().Equals("1.00A49S1");
+        btnOperationLog.Visible = MyVersion.VERSION.ToUpper().Equals("1.00A51S1");
     }
 
     /// <summary>
@@ -257,7 +257,7 @@ public partial class _Default : System.Web.UI.Page
                 rcdConditionInfo.Channel= MyString.Left(rcdConditionInfo.Channel,rcdConditionInfo.Channel.Length - 1);
 
         strOneCondition=txtExt.Text.Trim();
-        if(!"1.00A56".Equals("1.00A48S1") && strOneCondition!="")
+        if(!MyVersion.VERSION.Equals("1.00A48S1") && strOneCondition!="")
         {
             if (!strOneCondition.ToUpper().Equals("NULL"))
             {
@@ -305,7 +305,7 @@ public partial class _Default : System.Web.UI.Page
             ShowToday();
             InitControls();
             Language.SetInterfaceLanguage(this.Page);
-            lblSystemName.Text += "  1.00A56";
+            lblSystemName.Text += "  " + MyVersion.VERSION;
         }
         this.Page.Title = Language.SetStringLanguage("Title_Default");
     }

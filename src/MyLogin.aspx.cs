@@ -116,7 +116,7 @@ public partial class MyLogin : System.Web.UI.Page
 
             Language.SetInterfaceLanguage(this.Page);
             lblMessage.Text = Language.SetStringLanguage("Msg_InputNamePas");
-            lblSystemName.Text += "  1.00A56";
+            lblSystemName.Text += "  " + MyVersion.VERSION;
         }
         this.Page.Title = Language.SetStringLanguage("Title_Login");
     }
@@ -142,7 +142,7 @@ public partial class MyLogin : System.Web.UI.Page
                 break;
         }
         Language.SetInterfaceLanguage(this.Page);
-        lblSystemName.Text += "  1.00A56";
+        lblSystemName.Text += "  " + MyVersion.VERSION;
 
         this.Page.Title = Language.SetStringLanguage("Title_Login");
         lblMessage.Text = Language.SetStringLanguage("Msg_InputNamePas");
