@@ -62,8 +62,8 @@ public class AudioPlayer {
     /// filemode.txt.
     /// </summary>
     private const string PATH_TYPE_DATE = "1";
-    private const string PATH_TYPE_DATE_CH = "2";
-    private const string PATH_TYPE_CH_DATE = "3";
+    private const string PATH_TYPE_DATE_TIME = "2";
+    private const string PATH_TYPE_TIME_DATE = "3";
     private const string PATH_TYPE_DATE_LINENUM = "4";
 
     /// <summary>
@@ -227,16 +227,16 @@ public class AudioPlayer {
                 string hourmin = fullname.Substring(8, 4);
 
                 switch (mode) {
-                    case "1":
+                    case PATH_TYPE_DATE:
                         //                    voc\20140102\20140102092328_ch11---xxx---86-10.wav
                         return unknowfile;
-                    case "2":
+                    case PATH_TYPE_DATE_TIME:
                         //                    voc\20140101\0920\20140101092328_ch11---xxx---86-10.wav
                         return (vocpath + "\\" + date1 + "\\" + hourmin + "\\" + fullname);
-                    case "3":
+                    case PATH_TYPE_TIME_DATE:
                         //                    voc\0920\20140102\20140101092328_ch11---xxx---86-10.wav
                         return (vocpath + "\\" + hourmin + "\\" + date1 + "\\" + fullname);
-                    case "4":
+                    case PATH_TYPE_DATE_LINENUM:
                         //                    voc\20140102\111\20140101092328_ch11---xxx---86-10.wav
                         if (!telnum.Trim().Equals(""))
                             return (vocpath + "\\" + date1 + "\\" + telnum.Trim() + "\\" + fullname);
