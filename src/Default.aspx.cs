@@ -32,8 +32,7 @@ public partial class _Default : System.Web.UI.Page
         Log.SaveLog("show data sql: [" + sql + "]");
         try
         {
-            DataView dvInfo =  new DataView();
-            dvInfo =  Record.GetRecordData(sql);
+            DataView dvInfo = Record.GetRecordData(sql);
 		    int intCount = 0;
             if (dvInfo != null)
             {
@@ -534,7 +533,7 @@ public partial class _Default : System.Web.UI.Page
                             spreadSheet.ActiveSheet.Cells[colIndex, 1] = flgChannle;
                             spreadSheet.ActiveSheet.Cells[colIndex, 2] = flgTelno;
                             spreadSheet.ActiveSheet.Cells[colIndex, 3] = count.ToString();
-                            spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration).ToString();
+                            spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration);
 
                             flgChannle=MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["chnl"]);
                             flgTelno=MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Telno"]);
@@ -561,11 +560,11 @@ public partial class _Default : System.Web.UI.Page
                     spreadSheet.ActiveSheet.Cells[colIndex, 1] = flgChannle;
                     spreadSheet.ActiveSheet.Cells[colIndex, 2] = flgTelno;
                     spreadSheet.ActiveSheet.Cells[colIndex, 3] = count.ToString();
-                    spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration).ToString();
+                    spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration);
                     spreadSheet.ActiveSheet.Cells[colIndex+2, 1] = "Total";
                     spreadSheet.ActiveSheet.Cells[colIndex + 2, 2] = "";
                     spreadSheet.ActiveSheet.Cells[colIndex + 2, 3] = totalCount.ToString();
-                    spreadSheet.ActiveSheet.Cells[colIndex + 2, 4] = MyDateTime.FormatSecToDuration(totalDuration).ToString();
+                    spreadSheet.ActiveSheet.Cells[colIndex + 2, 4] = MyDateTime.FormatSecToDuration(totalDuration);
                     while (fullname == "" || File.Exists(fullname))
                     {
                         aoutputfilename = "ChannelReport" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + MyUtil.GetRandom(10000) + ".xls" ;
@@ -639,7 +638,7 @@ public partial class _Default : System.Web.UI.Page
                             spreadSheet.ActiveSheet.Cells[colIndex, 1] = flgTelno;
                             spreadSheet.ActiveSheet.Cells[colIndex, 2] = flgChannle;
                             spreadSheet.ActiveSheet.Cells[colIndex, 3] = count.ToString();
-                            spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration).ToString();
+                            spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration);
 
                             flgChannle=MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["chnl"]);
                             flgTelno=MyUtil.NoNullString(rcdPubInfo.Table.Rows[i]["Telno"]);
@@ -666,11 +665,11 @@ public partial class _Default : System.Web.UI.Page
                     spreadSheet.ActiveSheet.Cells[colIndex, 2] = flgChannle;
                     spreadSheet.ActiveSheet.Cells[colIndex, 1] = flgTelno;
                     spreadSheet.ActiveSheet.Cells[colIndex, 3] = count.ToString();
-                    spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration).ToString();
+                    spreadSheet.ActiveSheet.Cells[colIndex, 4] = MyDateTime.FormatSecToDuration(duration);
                     spreadSheet.ActiveSheet.Cells[colIndex + 2, 1] = "Total";
                     spreadSheet.ActiveSheet.Cells[colIndex + 2, 2] = "";
                     spreadSheet.ActiveSheet.Cells[colIndex + 2, 3] = totalCount.ToString();
-                    spreadSheet.ActiveSheet.Cells[colIndex + 2, 4] = MyDateTime.FormatSecToDuration(totalDuration).ToString();
+                    spreadSheet.ActiveSheet.Cells[colIndex + 2, 4] = MyDateTime.FormatSecToDuration(totalDuration);
                     while (fullname == "" || File.Exists(fullname))
                     {                      
                         aoutputfilename = "NumberReport" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + MyUtil.GetRandom(10000) + ".xls";

@@ -203,7 +203,7 @@ public class Language
         // is returned unchanged. TransferString must therefore find it exactly among the SysConfig
         // language constants; otherwise it falls to its English default. The browser header is
         // read only in auto mode.
-        string ret = MyUtil.NoNullString(HttpContext.Current.Session["language"]).ToString();
+        string ret = MyUtil.NoNullString(HttpContext.Current.Session["language"]);
 
         if (ret.Trim().ToUpper() != SysConfig.LANGUAGE_AUTO)
         {

@@ -462,13 +462,11 @@ public class MyString
     {
         try
         {
-            System.DateTime dt = System.DateTime.Parse(str);
+            System.DateTime.Parse(str);
             return true;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            string x = ex.Message;
-            x = x + "";
             return false;
         }
     }

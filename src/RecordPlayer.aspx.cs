@@ -463,8 +463,6 @@ public class RecordPlayer : System.Web.UI.Page, System.Web.SessionState.IRequire
     {
         if (!this.Page.IsPostBack)
         {
-            string source = MyUtil.NoNullString(Session["lastsql"]).Trim();
-
             InitParas();
             InitControls();
             Language.SetInterfaceLanguage(this.Page);

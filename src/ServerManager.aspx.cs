@@ -158,9 +158,7 @@ public class ServerManager : System.Web.UI.Page, System.Web.SessionState.IRequir
 
     private WebMisc.MiscInfo GatherWebMiscInfo()
     {
-        WebMisc.MiscInfo aResult = new WebMisc.MiscInfo();
-
-        aResult = WebMisc.Instance().Misc;
+        WebMisc.MiscInfo aResult = WebMisc.Instance().Misc;
         aResult.LocalServerName = this.txtLocalSiteName.Text.Trim();
 
         return aResult;
@@ -201,9 +199,9 @@ public class ServerManager : System.Web.UI.Page, System.Web.SessionState.IRequir
 
         try
         {
-            webname = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[0].Controls[0]).Text.ToString().Trim();
-            webaddress = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[1].Controls[0]).Text.ToString().Trim();
-            note = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[2].Controls[0]).Text.ToString().Trim();
+            webname = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[0].Controls[0]).Text.Trim();
+            webaddress = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[1].Controls[0]).Text.Trim();
+            note = ((TextBox)grdServerList.Rows[e.RowIndex].Cells[2].Controls[0]).Text.Trim();
 
             if (webname != "" && webaddress != "" )
             {
@@ -318,8 +316,6 @@ public class ServerManager : System.Web.UI.Page, System.Web.SessionState.IRequir
         try
         {
             WebMisc.MiscInfo misc = GatherWebMiscInfo();
-
-            string aLocalServerSiteName = this.txtLocalSiteName.Text.Trim();
 
             if (misc.OK)
             {

@@ -162,7 +162,7 @@ public class Default2 : System.Web.UI.Page
                         response = response + "<callednumber>" + System.Security.SecurityElement.Escape(callednumber) + "</callednumber>";
                         response = response + "<state>" + GetText_State(state) + "</state>";//空闲通道无法显示
                         response = response + "<remark>" + System.Security.SecurityElement.Escape(remark) + "</remark>";
-                        response = response + "<forecolor>" + GetChannelColorByState(MyUtil.ParseToInteger(state)) + "</forecolor>";
+                        response = response + "<forecolor>" + GetChannelColorByState(state) + "</forecolor>";
                         response = response + "<bgcolor>#FFFF80</bgcolor>";
                         response = response + "</ch>";
                     }

@@ -69,15 +69,15 @@ public partial class public_DataCollection : System.Web.UI.Page
                 {
                     fragement = "<record>";
                     fragement += "<ch>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["chnl"])) + "</ch>";
-                    fragement += "<dept>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["dept"]).ToString()) + "</dept>";
+                    fragement += "<dept>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["dept"])) + "</dept>";
                     //in out direction.0 is out ,1 is in ,in is default.
                     fragement += "<direction>" + (MyUtil.NoNullString(dv.Table.Rows[i]["type"]).Equals("OUT") ? "0" : "1") + "</direction>";
                     fragement += "<channelnumber>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["telno"])) + "</channelnumber>";
                     fragement += "<dialnumber>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["dtmf"])) + "</dialnumber>";
                     fragement += "<time>" + MyUtil.NoNullString(dv.Table.Rows[i]["time"]) + "</time>";
                     fragement += "<duration>" + MyUtil.NoNullInt(dv.Table.Rows[i]["rcd_duration_sec"]).ToString() + "</duration>";
-                    fragement += "<vocpath>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["vocpath"]).ToString()) + "</vocpath>";
-                    fragement += "<filename>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["fullname"]).ToString()) + "</filename>";
+                    fragement += "<vocpath>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["vocpath"])) + "</vocpath>";
+                    fragement += "<filename>" + System.Security.SecurityElement.Escape(MyUtil.NoNullString(dv.Table.Rows[i]["fullname"])) + "</filename>";
 
                     fragement += "</record>";
                     result += fragement;
