@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// MyString 的摘要说明
+/// MyEncrypt 的摘要说明
 /// </summary>
 public class MyEncrypt
 {
@@ -21,19 +21,19 @@ public class MyEncrypt
             byte[] Key = System.Text.Encoding.Default.GetBytes(keyStr);
 
             SHA1 sha1 = new SHA1Managed();
-            byte[] kkk = sha1.ComputeHash(Key);
+            byte[] keyHash = sha1.ComputeHash(Key);
 
             sKey = new byte[8];
             sIV = new byte[8];
 
             for (int i = 0; i < 8; i++)
             {
-                sKey[i] = kkk[i];
+                sKey[i] = keyHash[i];
             }
 
             for (int i = 8; i < 16; i++)
             {
-                sIV[i - 8] = kkk[i];
+                sIV[i - 8] = keyHash[i];
             }
             des.Key = sKey;
             des.IV = sIV;
@@ -80,18 +80,18 @@ public class MyEncrypt
             fileIn.Close();
             byte[] Key = System.Text.Encoding.Default.GetBytes(keyStr);
             SHA1 sha1 = new SHA1Managed();
-            byte[] kkk = sha1.ComputeHash(Key);
+            byte[] keyHash = sha1.ComputeHash(Key);
             sKey = new byte[8];
             sIV = new byte[8];
 
             for (int i = 0; i < 8; i++)
             {
-                sKey[i] = kkk[i];
+                sKey[i] = keyHash[i];
             }
 
             for (int i = 8; i < 16; i++)
             {
-                sIV[i - 8] = kkk[i];
+                sIV[i - 8] = keyHash[i];
             }
             des.Key = sKey;
             des.IV = sIV;
@@ -134,19 +134,19 @@ public class MyEncrypt
                 Input[x] = (byte)i;
             }
             byte[] Key = System.Text.Encoding.Default.GetBytes(keyStr);
-            SHA1 ha = new SHA1Managed();
+            SHA1 sha1 = new SHA1Managed();
 
-            byte[] kkk = ha.ComputeHash(Key);
+            byte[] keyHash = sha1.ComputeHash(Key);
             sKey = new byte[8];
             sIV = new byte[8];
 
             for (int i = 0; i < 8; i++)
             {
-                sKey[i] = kkk[i];
+                sKey[i] = keyHash[i];
             }
             for (int i = 8; i < 16; i++)
             {
-                sIV[i - 8] = kkk[i];
+                sIV[i - 8] = keyHash[i];
             }
             des.Key = sKey;
             des.IV = sIV;
@@ -183,17 +183,17 @@ public class MyEncrypt
             fileIn.Close();
             byte[] Key = System.Text.Encoding.Default.GetBytes(keyStr);
             SHA1 sha1 = new SHA1Managed();
-            byte[] kkk = sha1.ComputeHash(Key);
+            byte[] keyHash = sha1.ComputeHash(Key);
             sKey = new byte[8];
             sIV = new byte[8];
 
             for (int i = 0; i < 8; i++)
             {
-                sKey[i] = kkk[i];
+                sKey[i] = keyHash[i];
             }
             for (int i = 8; i < 16; i++)
             {
-                sIV[i - 8] = kkk[i];
+                sIV[i - 8] = keyHash[i];
             }
             des.Key = sKey;
             des.IV = sIV;

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 
 /// <summary>
-/// MyUtil 的摘要说明
+/// MyFileAccess 的摘要说明
 /// </summary>
 public partial class MyFileAccess
 {

@@ -76,9 +76,9 @@ public partial class MyLogin : System.Web.UI.Page
                     servername = "default";
                 }
             }
-            catch (Exception eee)
+            catch (Exception ex)
             {
-                servername = eee.Message;
+                servername = ex.Message;
             }
             ddlServerList.Items.Add(servername);
             ddlServerList.Items[0].Value = "";

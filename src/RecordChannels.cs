@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 
 /// <summary>
-/// MyProgram 的摘要说明
+/// RecordChannels 的摘要说明
 /// </summary>
 public class RecordChannels
 {
